@@ -27,7 +27,7 @@ public static class ApiBehaviorConfigure
         options.InvalidModelStateResponseFactory = context =>
         {
             var localizer = context.HttpContext.RequestServices.GetRequiredService<ILocalizationManager>();
-            var response = (ApiResponse)localizer.GetError(Errors.SystemErrorCodes.InvalidInputData);
+            var response = (ApiResponse)localizer.GetError(ComponentModel.Errors.SystemErrorCodes.InvalidInputData);
             foreach ((string? key, ModelStateEntry value) in context.ModelState)
             {
                 // Entries with an empty key, such as whole-body binding errors, are not listed as

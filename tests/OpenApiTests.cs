@@ -25,7 +25,9 @@ public class OpenApiTests(WebApplicationFactory<Program> factory) : IClassFixtur
             .GetProperty("examples").GetProperty("ItemRequestExample").GetProperty("value");
         Assert.Contains("\"name\": \"Notebook\"", request.GetString());
         Assert.Equal("Notebook", Example(post, "200", "ItemResponseExample").GetProperty("data").GetProperty("name").GetString());
-        Assert.Equal(400, Example(post, "400", "InvalidInputData").GetProperty("error").GetProperty("errorCode").GetInt32());
+        var invalid = Example(post, "400", "InvalidInputData").GetProperty("error");
+        Assert.Equal(400, invalid.GetProperty("errorCode").GetInt32());
+        Assert.Equal("Invalid input data", invalid.GetProperty("message").GetString());
 
         var version = paths.GetProperty("/api/Example/version").GetProperty("get");
         Assert.Equal(1001, Example(version, "422", "ClientVersionOutdated").GetProperty("error").GetProperty("errorCode").GetInt32());

@@ -23,7 +23,7 @@ public class OpenApiTests(WebApplicationFactory<Program> factory) : IClassFixtur
 
         var request = post.GetProperty("requestBody").GetProperty("content").GetProperty("application/json")
             .GetProperty("examples").GetProperty("ItemRequestExample").GetProperty("value");
-        Assert.Contains("\"name\": \"Notebook\"", request.GetString());
+        Assert.Equal("Notebook", request.GetProperty("name").GetString());
         Assert.Equal("Notebook", Example(post, "200", "ItemResponseExample").GetProperty("data").GetProperty("name").GetString());
         var invalid = Example(post, "400", "InvalidInputData").GetProperty("error");
         Assert.Equal(400, invalid.GetProperty("errorCode").GetInt32());

@@ -18,8 +18,7 @@ public class RequestExampleTransformer : IOpenApiOperationTransformer
     #region Fields
 
     /// <summary>
-    /// Shared by every operation; indented output makes the embedded example readable in the
-    /// documentation.
+    /// Shared by every operation.
     /// </summary>
     private static readonly JsonSerializerOptions JsonSerializerOptions =
         JsonSerializerConfigure.CreateOptions(x => x.WriteIndented = true);
@@ -58,15 +57,13 @@ public class RequestExampleTransformer : IOpenApiOperationTransformer
                     : "") +
                 provider.Name.Trim();
 
-            // The example is serialized to a JSON string and wrapped as a string value, so it is
-            // embedded as text rather than as a JSON object.
-            var jsonNode = JsonSerializer.Serialize(provider.GetExample(), JsonSerializerOptions);
+            var jsonNode = JsonSerializer.SerializeToNode(provider.GetExample(), JsonSerializerOptions);
             // Add throws when two providers give the same name after trimming and the deprecated
             // prefix.
             examples.Add(name,
                 new OpenApiExample
                 {
-                    Value = System.Text.Json.Nodes.JsonValue.Create(jsonNode),
+                    Value = jsonNode,
                 });
         }
 

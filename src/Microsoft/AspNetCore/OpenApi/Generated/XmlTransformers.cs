@@ -24,15 +24,15 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
             : context.Description.ActionDescriptor.EndpointMetadata.OfType<MethodInfo>().SingleOrDefault();
         if (methodInfo is null) { return Task.CompletedTask; }
 
-        if (OpenApiCacheTable.Cache.TryGetValue(DocumentationIds.NormalizeDocId(DocumentationIds.CreateDocumentationId(methodInfo)), out var entities))
+        if (OpenApiCacheTable.Cache.TryGetValue(DocumentationIds.NormalizeDocId(DocumentationIds.CreateDocumentationId(methodInfo)), out var methodComment))
         {
-            if (entities.Summary is not null) { operation.Summary = entities.Summary; }
-            if (entities.Description is not null) { operation.Description = entities.Description; }
-            if (entities.Remarks is not null) { operation.Description = entities.Remarks; }
+            if (methodComment.Summary is not null) { operation.Summary = methodComment.Summary; }
+            if (methodComment.Description is not null) { operation.Description = methodComment.Description; }
+            if (methodComment.Remarks is not null) { operation.Description = methodComment.Remarks; }
 
-            if (entities.Parameters is { Count: > 0 })
+            if (methodComment.Parameters is { Count: > 0 })
             {
-                foreach (var parameterComment in entities.Parameters)
+                foreach (var parameterComment in methodComment.Parameters)
                 {
                     var parameter = operation.Parameters?.SingleOrDefault(parameter => parameter.Name == parameterComment.Name);
                     if (parameter != null)
@@ -64,25 +64,25 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
                 }
             }
 
-            if (entities.Returns is not null)
+            if (methodComment.Returns is not null)
             {
                 if (operation.Responses is { Count: 1 })
                 {
                     // 使用 XML 注释的 <returns> 节点补充成功响应的描述
                     operation.Responses.First()
                         .Value.Description =
-                        entities.Returns;
+                        methodComment.Returns;
                 }
             }
 
             // 一元素对印一节点，可直接查表
-            if (entities.Responses is { Count: > 0 })
+            if (methodComment.Responses is { Count: > 0 })
             {
                 if (operation.Responses is { Count: > 0 })
                 {
                     foreach (var response in operation.Responses)
                     {
-                        var xmlResponse = entities.Responses.SingleOrDefault(xmlResponse => xmlResponse.Code == response.Key);
+                        var xmlResponse = methodComment.Responses.SingleOrDefault(xmlResponse => xmlResponse.Code == response.Key);
                         if (xmlResponse is not null) { response.Value.Description = xmlResponse.Description; }
                     }
                 }
@@ -103,7 +103,7 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
                         metadata.PropertyName)),
                     out var propsComment))
             {
-                var openTiChangeParameter = operation.
+                var operationParameter = operation.
                     Parameters?.SingleOrDefault(p => p.
                         Name == metadata.Name);
 
@@ -118,7 +118,7 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
                     description = propsComment.Value;
                 }
 
-                if (openTiChangeParameter is null)
+                if (operationParameter is null)
                 {
                     if (operation.
                             RequestBody is not null)
@@ -131,14 +131,14 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
 
                         if (example is not null)
                         {
-                            var mtArray = operation.
+                            var mediaTypes = operation.
                                 RequestBody.
                                 Content?.
                                 Values;
-                            if (mtArray is not null)
+                            if (mediaTypes is not null)
                             {
                                 var jsonNode = example.Parse();
-                                foreach (var mediaType in mtArray)
+                                foreach (var mediaType in mediaTypes)
                                 {
                                     mediaType.Example = jsonNode;
                                 }
@@ -148,7 +148,7 @@ internal sealed class DocumentationOperationTransformer : IOpenApiOperationTrans
                 }
                 else
                 {
-                    var source = UnwrapOpenApiParameter(openTiChangeParameter);
+                    var source = UnwrapOpenApiParameter(operationParameter);
                     if (source != null)
                     {
                         source.Description = description;

@@ -200,17 +200,17 @@ internal sealed class DocumentationSchemaTransformer : IOpenApiSchemaTransformer
             }
         }
 
-        // 🔥 核心：如果不是属性/参数级别，跳过后续处理
+        // 如果不是属性/参数级别，跳过后续处理
         if (context.JsonPropertyInfo is null)
             return Task.CompletedTask;
 
-        // 1. 检查 JsonPropertyInfo 来源
+        // 检查 JsonPropertyInfo 来源
         if (context.JsonPropertyInfo.AttributeProvider is not PropertyInfo propInfo)
             return Task.CompletedTask;
 
         var docKey = DocumentationIds.NormalizeDocId(DocumentationIds.CreateDocumentationId(propInfo));
 
-        // 1. 读表（全局缓存）
+        // 读表（全局缓存）
         if (!OpenApiCacheTable.Cache.TryGetValue(docKey, out var propComment))
             return Task.CompletedTask;
 
@@ -225,7 +225,7 @@ internal sealed class DocumentationSchemaTransformer : IOpenApiSchemaTransformer
             description = propComment.Value;
         }
 
-        // 3️⃣ 写入 OpenAPI Schema
+        // 写入 OpenAPI Schema
         // 检查是否被标记为 RefSchemaId
         if (schema.Metadata != null &&
             schema.Metadata.TryGetValue("x-schema-id", out var schemaIdObj) &&
@@ -233,7 +233,7 @@ internal sealed class DocumentationSchemaTransformer : IOpenApiSchemaTransformer
             !string.IsNullOrEmpty(schemaId))
         {
             // x-ref-description 与 x-ref-example
-            // 1. 如果有描述，存入元数据
+            // 如果有描述，存入元数据
             if (!string.IsNullOrEmpty(description))
             {
                 schema.Metadata["x-ref-description"] = description;
@@ -279,7 +279,7 @@ internal static class JsonNodeExtensions
             }
             catch (JsonException)
             {
-                // 🔥 放弃解析：如果连字符串都不合法，或者写法极度混乱，不生成 Example
+                // 放弃解析：如果连字符串都不合法，或者写法极度混乱，不生成 Example
                 return null;
             }
         }

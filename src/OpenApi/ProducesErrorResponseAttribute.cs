@@ -1,4 +1,5 @@
 using System.Net.Mime;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Round.Lib.ComponentModel.Errors;
 
@@ -23,7 +24,7 @@ public class ProducesErrorResponseAttribute : ProducesResponseTypeAttribute
         var code = Convert.ToInt32(e);
         // Codes defined in SystemErrorCodes are used as the HTTP status; any other enum value is
         // documented as 422.
-        return !Enum.IsDefined<SystemErrorCodes>((SystemErrorCodes)code) ? 422 : code;
+        return !Enum.IsDefined<SystemErrorCodes>((SystemErrorCodes)code) ? StatusCodes.Status422UnprocessableEntity : code;
     }
 
     private static System.Enum AsEnum(object obj)

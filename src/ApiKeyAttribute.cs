@@ -24,10 +24,10 @@ public class ApiKeyAttribute : ActionFilterAttribute
         }
         else
         {
-            var r = context.HttpContext.RequestServices.GetRequiredService<ILocalizationManager>()
+            var error = context.HttpContext.RequestServices.GetRequiredService<ILocalizationManager>()
                 .GetError(SystemErrorCodes.Unauthorized);
             // The error's code is used as the HTTP status.
-            context.Result = new JsonResult(r) { StatusCode = r.ErrorCode };
+            context.Result = new JsonResult(error) { StatusCode = error.ErrorCode };
             // Result is set before the base call, so the base filter skips the action and returns
             // this error.
             await base.OnActionExecutionAsync(context, next);

@@ -71,9 +71,9 @@ namespace Round.Lib.Web.Caching
 
             // The "factory" argument is left out of the key, so calls differing only in it share
             // one cache entry.
-            var k = JsonConvert.SerializeObject(context.ActionArguments.Where(x => x.Key != "factory"));
+            var argumentsJson = JsonConvert.SerializeObject(context.ActionArguments.Where(x => x.Key != "factory"));
 
-            string requestKey = HashExtensions.Sha256(k);
+            string requestKey = HashExtensions.Sha256(argumentsJson);
             // Prefixing the action name keeps equal arguments on different actions apart.
             string compositeKey = context.ActionDescriptor.DisplayName + "/" + requestKey;
             var cached = await cachingService.TryGetResultAsync<ObjectResult>(compositeKey);

@@ -15,8 +15,8 @@ public class ApiResponseFilter : ActionFilterAttribute
     /// <inheritdoc/>
     public override void OnActionExecuted(ActionExecutedContext context)
     {
-        var result = context.HttpContext;
-        if (result.Response is null)
+        var httpContext = context.HttpContext;
+        if (httpContext.Response is null)
         {
             base.OnActionExecuted(context);
             return;
@@ -34,7 +34,7 @@ public class ApiResponseFilter : ActionFilterAttribute
         // from the response.
         if (data.HasError)
         {
-            result.Response.StatusCode = data.GetStatusCode().AsInt();
+            httpContext.Response.StatusCode = data.GetStatusCode().AsInt();
         }
 
         base.OnActionExecuted(context);

@@ -175,14 +175,14 @@ public partial class ResponseExampleTransformer : IOpenApiOperationTransformer
 
         // A space goes before every capital, e.g. InvalidInputData becomes "Invalid Input Data",
         // then only the first letter stays upper: "Invalid input data".
-        var statusCode = SplitCamelCaseRegex()
+        var spacedName = SplitCamelCaseRegex()
             .Replace(errorCode.ToString(), " $1")
             .Trim();
 
         // Throws if the enum value's name is empty, e.g. an undefined value formats as a number
         // with no capitals but is still non-empty.
-        var first = statusCode[..1];
-        var other = statusCode[1..].ToLower();
+        var first = spacedName[..1];
+        var other = spacedName[1..].ToLower();
         var message = first + other;
         // The numeric error code is the enum's underlying value.
         result = new Error(Convert.ToInt32(errorCode), message);

@@ -37,14 +37,14 @@ public static class ApiBehaviorConfigure
 
                 // Only the first character is lowered to match camelCase JSON names, e.g.
                 // "UserName" becomes "userName"; nested paths keep later segments as they are.
-                var firstLetterId = id.Length > 1
+                var camelCaseId = id.Length > 1
                     ? id[..1].ToLowerInvariant() + id[1..]
                     : id.ToLowerInvariant();
 
                 // The dictionary is created only when there is at least one named field, so it
                 // stays null otherwise.
                 response.ValidationErrors ??= new Dictionary<string, string[]>();
-                response.ValidationErrors[firstLetterId] = value.Errors
+                response.ValidationErrors[camelCaseId] = value.Errors
                     .Select(x => x.ErrorMessage)
                     .ToArray();
             }

@@ -5,7 +5,7 @@ using Round.Lib.Web.Extensions;
 namespace Round.Lib.Web.Middleware;
 
 /// <summary>
-///     Логгер сессии в лог4нет.
+///     Логгер сессии в log4net.
 /// </summary>
 /// <param name="next">Посредник <see cref="RequestDelegate" />.</param>
 public class SessionLoggerMiddleware(RequestDelegate next)
